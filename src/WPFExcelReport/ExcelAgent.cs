@@ -60,7 +60,9 @@ namespace WPFExcelReport
 
         public object GetCellValue(int row, int column)
         {
-            return GetCell(row, column).ToString();
+            IRow r = sheet.GetRow(row - 1);
+            ICell cell = r == null ? null : r.GetCell(column - 1);
+            return cell == null ? "" : cell.ToString();
         }
 
         /// <summary>
@@ -71,7 +73,7 @@ namespace WPFExcelReport
             int count = 0;
             for (int r = rowBegin; r <= rowEnd; r++)
                 for (int c = colBegin; c <= colEnd; c++)
-                    if (GetCell(r, c).ToString() != "")
+                    if ((string)GetCellValue(r, c) != "")
                         count++;
             return count.ToString();
         }
