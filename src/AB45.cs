@@ -310,7 +310,7 @@ namespace WPFExcelReport
 				"AND ABFKENNUNG='RP'AND "+
 				" ABAAUFKRS = :ABAAUFKRS "+
 				"AND ABAAUFLFD=:ABAAUFLFD "+
-				"AND ABPAUFPOS=:ABAAUFPOS";
+				"AND ABAAUFPOS=:ABAAUFPOS";
 				orlReadCommand.Parameters.Add("ABAAUFKRS",OracleType.NVarChar).Value =dwABPOS["ABPAUFKRS"].ToString();
 				orlReadCommand.Parameters.Add("ABAAUFLFD",OracleType.NVarChar).Value =dwABPOS["ABPAUFLFD"].ToString();
 				orlReadCommand.Parameters.Add("ABAAUFPOS",OracleType.NVarChar).Value =dwABPOS["ABPAUFPOS"].ToString();

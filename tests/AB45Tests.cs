@@ -11,7 +11,8 @@ using NPOI.SS.Util;
 using WPFExcelReport;
 using Xunit;
 
-// Each test makes an INTEX database from stubs/INTEX.sql and seeds the sizing order SB/002490/010.
+// Each test makes an INTEX database from stubs/INTEX.sql and seeds the sizing order SB/002490/010,
+// reserved for the weave order WV/000100/020.
 public class AB45Tests : IDisposable
 {
     readonly string dbFile = Path.GetTempFileName();
@@ -27,7 +28,7 @@ public class AB45Tests : IDisposable
             Run(c, "ABPOS", "SB", "002490", "010", "WARP01", "01", "C01", 20261201, 20261215, 100000, "VW", "N");
             Run(c, "ABPOS", "SB", "002491", "010", "WARP01", "01", "C01", 20261201, 20261215, 100000, "VW", "J");
             Run(c, "ABPOS", "SB", "002492", "010", "WARP01", "01", "C01", 20261201, 20261215, 100000, "VW", "N");
-            Run(c, "ABPOS", "WV", "000100", "010", "WEAVE01", "01", "W01", 20261216, 20261230, 90000, "WV", "N");
+            Run(c, "ABPOS", "WV", "000100", "020", "WEAVE01", "01", "W01", 20261216, 20261230, 90000, "WV", "N");
             Run(c, "BSSATZ", "WARP01", 2400, "", 1);
             Run(c, "TXTIND", "ABP", "SB002490010", 1, Intex("请加急"));
             Run(c, "TXTIND", "BSF", "WARP0101C01".PadRight(60), 1, Intex("经纱上浆"));
@@ -44,14 +45,14 @@ public class AB45Tests : IDisposable
             Run(c, "ZUTEI", "SB", "002490", "010", "P0001");
             Run(c, "GPDAT", "P0001", "SP01", "DY01", "ZW01");
             Run(c, "ABFOLGE", "SB", "002490", "010", "01", "KS", "SZ01", "01", "L001", "G01", "G02", "M1", 20261201, 20261202, "SZ");
-            Run(c, "ABFOLGE", "WV", "000100", "010", "01", "KS", "WV01", "01", "L002", "G01", "G02", "M1", 20261216, 20261230, "RP");
+            Run(c, "ABFOLGE", "WV", "000100", "020", "01", "KS", "WV01", "01", "L002", "G01", "G02", "M1", 20261216, 20261230, "RP");
             Run(c, "LIEFDAT", "L001", Intex("浆纱厂"));
             Run(c, "LIEFDAT", "L002", Intex("织造厂"));
             Run(c, "ABPR", "SB", "002490", "010", 12500);
             Run(c, "ABKOPF", "SB", "002490", "E01", "PO-778", 20261130, "A", "B");
             Run(c, "HRSTAMM", "E01", Intex("张三"), "0512-1", "0512-2");
-            Run(c, "ABAUFM", "SB", "002490", "010", "0002", "WV", "000100", "010");
-            Run(c, "ABAUFM", "WV", "000100", "010", "0002", "FN", "000200", "010");
+            Run(c, "ABAUFM", "SB", "002490", "010", "0002", "WV", "000100", "020");
+            Run(c, "ABAUFM", "WV", "000100", "020", "0002", "FN", "000200", "010");
             Run(c, "ABAUFM", "FN", "000200", "010", "0002", "VK", "000300", "010");
             Run(c, "VKPOS", "VK", "000300", "010", "CUST-ART-9");
             Run(c, "BASTGA", "WARP01", "01", "C01", "01", "Y001", "01", "WHITE", 1600, 50, 52);
@@ -186,24 +187,31 @@ public class AB45Tests : IDisposable
         Assert.Empty(data.Connect2Proxy(Command("SELECT NOSUCH FROM INTEX.ABPOS")).Tables);
     }
 
-    [Fact]
-    public void PrintingFillsTheTemplateIntoANewWorkbook()
+    // as btnPrint_Click joins them; returns the report's file
+    string Print(string lfd, Action<DataSet> change = null)
     {
-        DataRow dwABPOS = Order("SB", "002490", "010");
-        DataSet tempD = data.BuildProducitonOrderData(dwABPOS);
+        DataSet tempD = data.BuildProducitonOrderData(Order("SB", lfd, "010"));
+        if (change != null)
+            change(tempD);
         dic["ABPAUFKRS"] = "SB";
-        dic["ABPAUFLFD"] = "002490";
+        dic["ABPAUFLFD"] = lfd;
         dic["ABPAUFPOS"] = "010";
         AB45Data m_DataX = new AB45Data(dic);
         AB45Report aRpt = new AB45Report(dic);
         aRpt.dsSource = tempD;
         aRpt.exAgent = m_DataX.exAgent;
         aRpt.GetReport("EXCEL");
+        return m_DataX.exAgent.FileName;
+    }
 
+    [Fact]
+    public void PrintingFillsTheTemplateIntoANewWorkbook()
+    {
+        string file = Print("002490");
         HSSFWorkbook wb;
-        using (FileStream fs = File.OpenRead(m_DataX.exAgent.FileName))
+        using (FileStream fs = File.OpenRead(file))
             wb = new HSSFWorkbook(fs);
-        File.Delete(m_DataX.exAgent.FileName);
+        File.Delete(file);
         ISheet sheet = wb.GetSheet("SB_002490_010");
         Func<string, ICell> named = name =>
         {
@@ -222,5 +230,14 @@ public class AB45Tests : IDisposable
         Assert.Equal("边纱", sheet.GetRow(42).GetCell(38).StringCellValue);
         Assert.Equal(12.5, sheet.GetRow(4).GetCell(37).NumericCellValue, 6);
         Assert.Equal(2448, named("Totalends").NumericCellValue);
+    }
+
+    [Fact]
+    public void PrintingSavesNoReportWhenTheOrdersDataIsMissing()
+    {
+        // SB/002492/010 is reserved for no weave order: it prints without selvage yarn
+        File.Delete(Print("002492"));
+        Assert.ThrowsAny<Exception>(() => Print("002490", tempD => tempD.Tables.Remove("BASTGA")));
+        Assert.False(File.Exists(@"C:\intex.w\Report\SB002490.xls"));
     }
 }

@@ -212,6 +212,7 @@ namespace WPFExcelReport
                 {
                     dsResult.Tables[0].TableName = "PRODUCTIONORDER";
                 }
+                this.setUI.Tables["PRODUCTIONORDER"].Clear();
                 this.setUI.Merge(dsResult);
                 this.setUI.AcceptChanges();
                 this.DataContext = setUI;

@@ -583,10 +583,13 @@ namespace WPFExcelReport
                 FillInBABST(dsSource.Tables["BABST"]);
 
                 int lines = FillInBASTGA(dsSource.Tables["BASTGA"]);
-                FillInSelvageYarn(dsSource.Tables["WASTGA"], lines);
+                if (dsSource.Tables.Contains("WASTGA"))//未预留给织造单时没有边纱
+                    FillInSelvageYarn(dsSource.Tables["WASTGA"], lines);
             }
             catch
             {
+                exAgent.Close();
+                throw;
             }
 
             if (dsSource.Tables.Contains("ABPR"))//属于新增内容，要判断
