@@ -491,7 +491,7 @@ namespace WPFExcelReport
 			}
 			return set;
 		}
-		public DataSet BuildProducitonOrderData(DataRow dwABPOS)
+		public DataSet BuildProductionOrderData(DataRow dwABPOS)
 		{
 			//add table to DataSet
 			DataSet setBulkResult=new DataSet();

@@ -190,7 +190,7 @@ public class AB45Tests : IDisposable
     // as btnPrint_Click joins them; returns the report's file
     string Print(string lfd, Action<DataSet> change = null)
     {
-        DataSet tempD = data.BuildProducitonOrderData(Order("SB", lfd, "010"));
+        DataSet tempD = data.BuildProductionOrderData(Order("SB", lfd, "010"));
         if (change != null)
             change(tempD);
         dic["ABPAUFKRS"] = "SB";

@@ -173,7 +173,7 @@ namespace WPFExcelReport
                 oldRow.ItemArray = dwABPOS.ItemArray;
 
                 DataSet tempD = new DataSet();
-                tempD = m_Data.BuildProducitonOrderData(dwABPOS);
+                tempD = m_Data.BuildProductionOrderData(dwABPOS);
                 dwABPOS.ItemArray = oldRow.ItemArray;
                 //pass single row parameters to the report
                 dicParamater["ABPAUFKRS"] = dwABPOS["ABPAUFKRS"].ToString();
