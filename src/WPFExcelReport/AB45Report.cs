@@ -32,9 +32,9 @@ namespace WPFExcelReport
         /// <summary>
         /// 其他参数
         /// </summary>
-        private string ABPAUFFKRS;
-        private string ABPAUFFLFD;
-        private string ABPAUFFPOS;
+        private string ABPAUFKRS;
+        private string ABPAUFLFD;
+        private string ABPAUFPOS;
         private string DocType;
         private string strCompany;
         private string strExcelFile;
@@ -42,9 +42,9 @@ namespace WPFExcelReport
         public AB45Report(Dictionary<string, object> dicParamater)
             : base(dicParamater)
         {
-            ABPAUFFKRS = dicParamater["ABPAUFKRS"].ToString().Trim();
-            ABPAUFFLFD = dicParamater["ABPAUFLFD"].ToString().Trim();
-            ABPAUFFPOS = dicParamater["ABPAUFPOS"].ToString().Trim();
+            ABPAUFKRS = dicParamater["ABPAUFKRS"].ToString().Trim();
+            ABPAUFLFD = dicParamater["ABPAUFLFD"].ToString().Trim();
+            ABPAUFPOS = dicParamater["ABPAUFPOS"].ToString().Trim();
             DocType = dicParamater["DocType"].ToString().Trim();
             strCompany = dicParamater["Company"].ToString().Trim();
             strExcelFile = dicParamater["ExcelFile"].ToString().Trim();
@@ -340,7 +340,7 @@ namespace WPFExcelReport
 
 
             int cnt = 0;
-            int totalBeams = 0;
+            int totalMeter = 0;
             foreach (DataRow dr in dtSource.Rows)
             {
                 cnt++;
@@ -349,7 +349,7 @@ namespace WPFExcelReport
                 string WWKEY = dr["BMBAUMLFD"].ToString();
                 string WMODEL = dr["BMKETTTYP"].ToString();
                 string WMETER = dr["BMSOLLLG"].ToString();
-                totalBeams += Convert.ToInt16(WMETER);
+                totalMeter += Convert.ToInt16(WMETER);
                 CellName = beamZ + beamNum;
                 CellValue = PKEY + WWKEY;
                 exAgent.SetCellValue(CellName, CellValue, true);
@@ -364,7 +364,7 @@ namespace WPFExcelReport
 
             }
             exAgent.SetCellValue("Totalbeams", cnt, true);
-            exAgent.SetCellValue("TotalMeter", totalBeams, true);
+            exAgent.SetCellValue("TotalMeter", totalMeter, true);
         }
 
         void FillInSelvageYarn(DataTable dtSource, int lines)
@@ -560,8 +560,8 @@ namespace WPFExcelReport
 
             exAgent.Company = strCompany;
             exAgent.strExcelFile = strExcelFile;
-            string tmpFull = @"C:\intex.w\Report\" + ABPAUFFKRS + ABPAUFFLFD + ".xls";
-            string tmpSheet = ABPAUFFKRS + "_" + ABPAUFFLFD + "_" + ABPAUFFPOS;
+            string tmpFull = @"C:\intex.w\Report\" + ABPAUFKRS + ABPAUFLFD + ".xls";
+            string tmpSheet = ABPAUFKRS + "_" + ABPAUFLFD + "_" + ABPAUFPOS;
             exAgent.CreateNewSheet(tmpFull, SheetName, tmpSheet, "", "");
 
             CellName = "PrintDate";
@@ -620,9 +620,9 @@ namespace WPFExcelReport
                 if (dsSource.Tables["WTGEW"].Rows.Count > 0)
                 {
                     System.Data.DataRow dr = dsSource.Tables["WTGEW"].Rows[0];
-                    double m_ArticleCode;
-                    m_ArticleCode = Convert.ToDouble(dr["WTGWBBRT"].ToString()) * 0.1;
-                    exAgent.SetCellValue(51, 5, m_ArticleCode, false);
+                    double m_Weight;
+                    m_Weight = Convert.ToDouble(dr["WTGWBBRT"].ToString()) * 0.1;
+                    exAgent.SetCellValue(51, 5, m_Weight, false);
                 }
             }
 
@@ -631,9 +631,9 @@ namespace WPFExcelReport
                 if (dsSource.Tables["ABPOS"].Rows.Count > 0)
                 {
                     System.Data.DataRow dr = dsSource.Tables["ABPOS"].Rows[0];
-                    string m_ArticleCode;
-                    m_ArticleCode = dr["BSFCOMM"].ToString();
-                    exAgent.SetCellValue(51, 16, m_ArticleCode, false);
+                    string m_Comments;
+                    m_Comments = dr["BSFCOMM"].ToString();
+                    exAgent.SetCellValue(51, 16, m_Comments, false);
                 }
             }
 
