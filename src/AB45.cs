@@ -478,8 +478,6 @@ namespace WPFExcelReport
 				if (setBulkResult.Tables.Count>0)
 				{
 					setBulkResult.Tables[0].TableName=strTableName;
-					Queue ListFields=new Queue();
-					ListFields.Enqueue("GAKG1");
 					setBulkResult.AcceptChanges();
 				}
 				set.Merge(setBulkResult);

@@ -127,8 +127,7 @@ namespace WPFExcelReport
                 txtABPAUFLFD.Text = dwABPOS["ABPAUFLFD"].ToString();
                 txtABPAUFPOS.Text = dwABPOS["ABPAUFPOS"].ToString();
                 OrderNumber = dwABPOS["ABPAUFKRS"].ToString() + dwABPOS["ABPAUFLFD"].ToString() + dwABPOS["ABPAUFPOS"].ToString();
-                string textkey = dwABPOS["ABPAUFKRS"].ToString() + dwABPOS["ABPAUFLFD"].ToString() + dwABPOS["ABPAUFPOS"].ToString();
-                dwABPOS["COMMENTS"] = m_Data.GetCommentsFromTXTIND( "ABP", textkey);
+                dwABPOS["COMMENTS"] = m_Data.GetCommentsFromTXTIND( "ABP", OrderNumber);
                 ReloadBabst(dwABPOS);
                 ReloadGaauf(dwABPOS);
                 ReloadABFOLGE(dwABPOS);
